@@ -20,9 +20,28 @@ public class AdManager : MonoBehaviour
 
     public bool autoFetchVideos;
 
+    float secondsCounted;
+
     void Awake()
     {
         DontDestroyOnLoad(this.gameObject);
+    }
+
+    // Runs after every Awake, once the purchase manager can answer.
+    void Start()
+    {
+        Init();
+    }
+
+    // Counts the seconds since the last ad into secondsSinceLastAd.
+    void Update()
+    {
+        secondsCounted += Time.deltaTime;
+        if (secondsCounted >= 1)
+        {
+            secondsCounted -= 1;
+            PlayerPrefs.SetInt("secondsSinceLastAd", PlayerPrefs.GetInt("secondsSinceLastAd", 0) + 1);
+        }
     }
 
     void startedInterstitial()
@@ -43,7 +62,7 @@ public class AdManager : MonoBehaviour
 
     /// <summary>
     /// Resets both pacing counters so the next interstitial or video waits a full minLevels or 120
-    /// seconds again, then unpauses and grants a rewards stamp.
+    /// seconds again, then unpauses, lets the waiting deal go on and grants a rewards stamp.
     /// </summary>
     void endedVideo(bool complete = true)
     {
@@ -51,6 +70,7 @@ public class AdManager : MonoBehaviour
         PlayerPrefs.SetInt("secondsSinceLastAd", 0);
 
         game.paused = false;
+        showingAd = false;
         rewardsCard.getStamp();
     }
 
@@ -73,12 +93,14 @@ public class AdManager : MonoBehaviour
 
         levelsSinceLastAd = ObscuredPrefs.GetInt("levelsSinceLastAd", 0);
 
-        // Only the ad-supported path attaches the video listener and prefetches a video, so
+        // Only the ad-supported path attaches the listeners and prefetches a video, so
         // startedVideo and endedVideo are reached only there.
         if (showAds)
         {
             Heyzap.HeyzapAds.Start ("YOUR_HEYZAP_PUBLISHER_ID", 16);
+            setupInterstitialListener ();
             setupVideoListener ();
+            setupIncentivizedListener ();
             Heyzap.HZVideoAd.Fetch ();
         }
         else

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AchievementsListManager : MonoBehaviour
+{
+    public GameObject content;
+    public bool visible;
+}

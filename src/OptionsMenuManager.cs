@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class OptionsMenuManager : MonoBehaviour
+{
+    public bool visible;
+}
