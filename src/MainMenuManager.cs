@@ -20,7 +20,10 @@ public class MainMenuManager : MonoBehaviour
 
     IEnumerator showContentIn(float delay)
     {
-        yield return new WaitForSeconds(delay);
+        if (delay > 0)
+        {
+            yield return new WaitForSeconds(delay);
+        }
         if (visible)
         {
             mainMenuContent.SetActive(true);
