@@ -235,7 +235,7 @@ public class Scene
         hand.AddComponent<BoxCollider>();
         HandManager manager = hand.AddComponent<HandManager>();
         manager.pileBase = node("base", hand);
-        manager.maxIndicator = text("max", node("max indicator", hand, false));
+        manager.maxIndicator = node("max indicator", hand, false).AddComponent<TextMeshPro>();
         Engine.MakePrefab(hand);
         return manager;
     }
