@@ -67,6 +67,7 @@ public class AdManager : MonoBehaviour
     void endedVideo(bool complete = true)
     {
         levelsSinceLastAd = 0;
+        ObscuredPrefs.SetInt("levelsSinceLastAd", 0);
         PlayerPrefs.SetInt("secondsSinceLastAd", 0);
 
         game.paused = false;
@@ -146,7 +147,7 @@ public class AdManager : MonoBehaviour
             return;
         
         Debug.Log("ShowInterstitial");
-        // Set before the availability check, so it stays true when nothing is shown here.
+        // Set before the availability check and cleared on every path that shows nothing.
         showingAd = true;
         // With the default minLevels of 2, levels at count 0 and 1 only bump the counter and the
         // level at count 2 tries to show.
@@ -168,11 +169,13 @@ public class AdManager : MonoBehaviour
             if (!success)
             {
                 levelsSinceLastAd++;
+                showingAd = false;
             }
         }
         else
         {
             levelsSinceLastAd++;
+            showingAd = false;
         }
         ObscuredPrefs.SetInt("levelsSinceLastAd", levelsSinceLastAd);
         ObscuredPrefs.Save();
@@ -205,7 +208,7 @@ public class AdManager : MonoBehaviour
                     Heyzap.HZVideoAd.Fetch ();
                 }
             }
-            // Clears showingAd on every path that shows nothing, unlike ShowInterstitial.
+            // Clears showingAd on every path that shows nothing, as ShowInterstitial does.
             if (!success)
             {
                 levelsSinceLastAd++;

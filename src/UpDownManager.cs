@@ -1761,7 +1761,10 @@ public class UpDownManager : MonoBehaviour
 
 
         LeanTween.cancel(gameCompleteObject);
-        LeanTween.moveY(gameCompleteObject, 0.87f + iPhoneXAdjust.gameEndOverlay, 1f).setEase(LeanTweenType.easeInOutCubic);
+        LeanTween.moveY(gameCompleteObject, 0.87f + iPhoneXAdjust.gameEndOverlay, 1f).setEase(LeanTweenType.easeInOutCubic).setOnComplete(() =>
+        {
+            NoodleBackHandler.instance.backEnabled = true;
+        });
         gameCompleteText.delayToStart = 1.5f;
         gameCompleteText.show();
 
@@ -2077,6 +2080,7 @@ public class UpDownManager : MonoBehaviour
         // tutorial spaces them 0.25 s apart instead of 0.05 s so the player can follow them.
         if (card.parentHand == reinforcements)
         {
+            lastMoveReinforce = true;
             for (int i = 0; i < 5; i++)
             {
                 CardInfo c = reinforcements.cards[reinforcements.cards.Count - 1];
@@ -2096,6 +2100,7 @@ public class UpDownManager : MonoBehaviour
             // Subtracting four makes the five logged moves count as one, assuming each move is
             // logged.
             numMoves -= 4;
+            lastMoveReinforce = false;
         }
         else
         {
@@ -2359,7 +2364,7 @@ public class UpDownManager : MonoBehaviour
         {
             selectedCard.moveToPile(bestPile, true, true);
             bestPile.updateCardPositions();
-            lastTableauMovedTo = sourceColumn;
+            lastTableauMovedTo = tableau.IndexOf(bestPile);
         }
         else
         {
