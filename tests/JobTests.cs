@@ -269,6 +269,7 @@ public class JobTests
         Assert.Contains("Your first win!", screen);
         Assert.Contains("New Fewest Moves!\t14", screen);
         Assert.Contains("Win Rate:\t\t\t50%", screen);
+        Assert.DoesNotContain("Total Wins:\t\t\t0", screen);
         Assert.Equal(1, ObscuredPrefs.GetInt("totalWins_4"));
         Assert.Equal(14, ObscuredPrefs.GetInt("bestMoves_4"));
         Assert.True(ObscuredPrefs.GetBool("achievement_4S_1GAME"));
