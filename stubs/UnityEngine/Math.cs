@@ -152,11 +152,6 @@ namespace UnityEngine
         {
             return value < min ? min : value > max ? max : value;
         }
-
-        public static float Lerp(float from, float to, float t)
-        {
-            return from + (to - from) * Clamp(t, 0, 1);
-        }
     }
 
     /// <summary>The engine's global random state: one seed gives one sequence.</summary>
@@ -172,11 +167,6 @@ namespace UnityEngine
         public static int Range(int minInclusive, int maxExclusive)
         {
             return state.Next(minInclusive, maxExclusive);
-        }
-
-        public static float Range(float minInclusive, float maxInclusive)
-        {
-            return minInclusive + (float)state.NextDouble() * (maxInclusive - minInclusive);
         }
     }
 }

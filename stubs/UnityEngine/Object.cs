@@ -138,20 +138,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => type.IsInstanceOfType(c));
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            List<T> found = new List<T>();
-            if (includeInactive || activeInHierarchy)
-            {
-                found.AddRange(components.OfType<T>());
-            }
-            foreach (Transform child in transform.children)
-            {
-                found.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
-            }
-            return found.ToArray();
-        }
-
         public void SendMessage(string methodName)
         {
             send(methodName, false, null);
@@ -214,11 +200,6 @@ namespace UnityEngine
         {
             return gameObject.GetComponent<T>();
         }
-
-        public void SendMessage(string methodName, object value)
-        {
-            gameObject.SendMessage(methodName, value);
-        }
     }
 
     public class Behaviour : Component
@@ -279,28 +260,9 @@ namespace UnityEngine
                 value.children.Add(this);
             }
         }
-
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public Transform Find(string childName)
-        {
-            return children.FirstOrDefault(c => c.name == childName);
-        }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
 
@@ -310,7 +272,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;

@@ -42,7 +42,6 @@ namespace UnityEngine
         public static bool autorotateToLandscapeLeft;
         public static bool autorotateToLandscapeRight;
         public static int width = 1080;
-        public static int height = 1920;
     }
 
     public static class SystemInfo
