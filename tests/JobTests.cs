@@ -440,19 +440,21 @@ public class JobTests
     {
         string path = G.NewPath();
         Host host = new Host(path);
+        string screen = host.Show();
+        Assert.Contains("tutorial 9", screen);
+        Assert.DoesNotContain("update notes", screen);
+        ObscuredPrefs.SetBool("doneTut_Main", true);
+        ObscuredPrefs.SetInt("update_latest", 4);
+        host.Do("exit");
+        host = G.Restart(path);
         Assert.Contains("notes: What's new", host.Show());
+        Assert.Equal(5, ObscuredPrefs.GetInt("update_latest"));
         host.Do("click review");
         Assert.Equal(1, Prime31.EtceteraAndroid.reviewPagesOpened);
         host.Do("click close");
-        host.Do("click ok");
         Assert.DoesNotContain("notes:", host.Show());
         host.Do("exit");
         host = G.Restart(path);
         Assert.DoesNotContain("notes:", host.Show());
-        ObscuredPrefs.SetInt("update_latest", 5);
-        host.Do("exit");
-        host = G.Restart(path);
-        Assert.Contains("notes: What's new", host.Show());
-        Assert.Equal(6, ObscuredPrefs.GetInt("update_latest"));
     }
 }
