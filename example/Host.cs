@@ -37,6 +37,10 @@ public class Host
         {
             return string.Empty;
         }
+        if (!valid(words))
+        {
+            return "unknown command; " + help;
+        }
         string result = string.Empty;
         switch (words[0])
         {
@@ -76,6 +80,31 @@ public class Host
         }
         Engine.Step(frame);
         return result;
+    }
+
+    static readonly string[] pileLabels = { "t1", "t2", "t3", "t4", "t5", "f1", "f2", "f3", "f4", "f5", "b1", "b2", "r", "d" };
+
+    // The words a command needs: a button, a number of seconds, piles and card numbers, a method
+    // and an argument that is true, false or a number.
+    static bool valid(string[] words)
+    {
+        int position;
+        float number;
+        bool flag;
+        switch (words[0])
+        {
+            case "click":
+                return words.Length > 1;
+            case "wait":
+                return words.Length > 1 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out number) && float.IsFinite(number);
+            case "tap":
+                return words.Length > 1 && pileLabels.Contains(words[1]) && (words.Length == 2 || int.TryParse(words[2], out position));
+            case "drag":
+                return words.Length > 3 && pileLabels.Contains(words[1]) && int.TryParse(words[2], out position) && pileLabels.Contains(words[3]);
+            case "send":
+                return words.Length == 3 || words.Length > 3 && (bool.TryParse(words[3], out flag) || float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out number));
+        }
+        return true;
     }
 
     string click(string name)
@@ -156,7 +185,6 @@ public class Host
             return "no object '" + name + "'";
         }
         bool flag;
-        float number;
         if (argument == null)
         {
             target.SendMessage(method);
@@ -165,13 +193,9 @@ public class Host
         {
             target.SendMessage(method, flag);
         }
-        else if (float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-        {
-            target.SendMessage(method, number);
-        }
         else
         {
-            target.SendMessage(method, argument);
+            target.SendMessage(method, float.Parse(argument, NumberStyles.Float, CultureInfo.InvariantCulture));
         }
         return string.Empty;
     }
@@ -255,6 +279,10 @@ public class Host
         {
             screen.AppendLine("notes: " + scene.updateNotes.updateNotesText.text);
         }
+        AudioSource sound = AUDIO.AudioManager.source;
+        screen.AppendLine("sound: volume " + AUDIO.AudioManager.volume.ToString("0.###", CultureInfo.InvariantCulture) + (sound == null ? string.Empty : ", " + sound.lastPlayed.name + " played at " + sound.lastVolume.ToString("0.###", CultureInfo.InvariantCulture)));
+        tk2dSprite pattern = scene.background.templateSprite;
+        screen.AppendLine("background: pattern " + pattern.spriteNames.ElementAtOrDefault(pattern.spriteId) + ", " + Engine.Objects.Count(o => o.name.StartsWith("PatternSprite") && o.activeInHierarchy) + " tiles, " + (scene.background.invertableShader.GetFloat("_Invert") == 1 ? "night mode, material inverted" : "day mode"));
         screen.Append("buttons: " + string.Join(" ", Engine.Objects.Where(o => o.activeInHierarchy && o.GetComponent<TWButton>() != null).Select(o => o.name).Distinct()));
         return screen.ToString();
     }

@@ -396,14 +396,12 @@ public class JobTests
     public void Job19_SoundSliderMutesAtZeroElseRemaps()
     {
         Host host = G.Menu();
-        float[] slider = { 0.5f, 0.01f, 1, 0 };
-        float[] volume = { 0.55f, 0.109f, 1, 0 };
+        string[] slider = { "0.5", "0.01", "1", "0" };
+        string[] volume = { "0.55", "0.109", "1", "0" };
         for (int i = 0; i < 4; i++)
         {
-            host.Do("send sound Set " + slider[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
-            Assert.Equal(volume[i], AUDIO.AudioManager.volume, 3);
-            Assert.Equal("tap", AUDIO.AudioManager.source.lastPlayed.name);
-            Assert.Equal(volume[i], AUDIO.AudioManager.source.lastVolume, 3);
+            host.Do("send sound Set " + slider[i]);
+            Assert.Contains("sound: volume " + volume[i] + ", tap played at " + volume[i] + "\n", host.Show());
         }
     }
 
@@ -411,28 +409,21 @@ public class JobTests
     public void Job20_BackgroundTilesWrapsAndKeepsDayAndNight()
     {
         Host host = G.Menu(() => ObscuredPrefs.SetInt("bgPattern", 9));
-        Func<string> tiles = () =>
-        {
-            List<tk2dSprite> sprites = Engine.Objects.Where(o => o.name.StartsWith("PatternSprite") && o.activeInHierarchy).Select(o => o.GetComponent<tk2dSprite>()).ToList();
-            return string.Join(",", sprites.Select(s => s.spriteNames[s.spriteId]).Distinct()) + " x" + sprites.Count;
-        };
-        string count = tiles().Substring(2);
-        Assert.True(int.Parse(count.Substring(2)) > 100);
-        Assert.Equal("09" + count, tiles());
+        Func<string> background = () => host.Show().Split('\n').Single(l => l.StartsWith("background: "));
+        string tiles = background().Split(", ")[1];
+        Assert.True(int.Parse(tiles.Split(' ')[0]) > 100);
+        Assert.Equal("background: pattern 09, " + tiles + ", day mode", background());
         host.Do("click nextpattern");
-        Assert.Equal("01" + count, tiles());
+        Assert.Equal("background: pattern 01, " + tiles + ", day mode", background());
         host.Do("click prevpattern");
-        Assert.Equal("09" + count, tiles());
-        Assert.Equal(9, ObscuredPrefs.GetInt("bgPattern"));
-        Material shared = host.scene.background.invertableShader;
+        Assert.Equal("background: pattern 09, " + tiles + ", day mode", background());
         host.Do("send background setNightMode true");
-        Assert.Equal(1f, shared.GetFloat("_Invert"));
-        Assert.Equal("02" + count, tiles());
+        Assert.Equal("background: pattern 02, " + tiles + ", night mode, material inverted", background());
         host.Do("click nextpattern");
-        Assert.Equal(3, ObscuredPrefs.GetInt("bgPatternNight"));
         host.Do("send background setNightMode false");
-        Assert.Equal(0f, shared.GetFloat("_Invert"));
-        Assert.Equal("09" + count, tiles());
+        Assert.Equal("background: pattern 09, " + tiles + ", day mode", background());
+        host.Do("send background setNightMode true");
+        Assert.Equal("background: pattern 03, " + tiles + ", night mode, material inverted", background());
     }
 
     [Fact]

@@ -282,4 +282,16 @@ public class RuleTests
         Assert.Contains("| 42 moves", host.Show());
         Assert.DoesNotContain("tutorial 3", host.Show());
     }
+
+    [Fact]
+    public void MistypedLinesAnswerTheUsageAndLeaveTheGame()
+    {
+        Host host = G.Start("1", "t1: 5S", "t2: 6S");
+        string screen = host.Show();
+        foreach (string line in new[] { "click", "wait", "wait x", "send sound", "send sound Set abc", "drag t1 x t2", "drag t1 1", "tap t9", "tap t1 x" })
+        {
+            Assert.Equal("unknown command; " + Host.help, host.Do(line));
+        }
+        Assert.Equal(screen, host.Show());
+    }
 }
