@@ -118,29 +118,16 @@ public class Host
         return string.Empty;
     }
 
+    // The labels follow the game's own order of allHands.
     public HandManager pile(string label)
     {
-        int number = label.Length > 1 ? label[1] - '1' : 0;
-        switch (label[0])
-        {
-            case 't':
-                return game.tableau[number];
-            case 'f':
-                return game.foundations[number];
-            case 'b':
-                return game.boosters[number];
-            case 'r':
-                return game.reinforcements;
-            case 'd':
-                return game.dealPile;
-        }
-        return null;
+        return game.allHands[Array.IndexOf(pileLabels, label)];
     }
 
     CardInfo card(string label, int position)
     {
         HandManager hand = pile(label);
-        if (hand == null || hand.cards.Count == 0)
+        if (hand.cards.Count == 0)
         {
             return null;
         }
@@ -165,7 +152,7 @@ public class Host
     {
         CardInfo dragged = card(label, position);
         HandManager target = pile(to);
-        if (dragged == null || target == null)
+        if (dragged == null)
         {
             return "no card or pile there";
         }
