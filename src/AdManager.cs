@@ -171,6 +171,10 @@ public class AdManager : MonoBehaviour
                 levelsSinceLastAd++;
                 showingAd = false;
             }
+            else
+            {
+                levelsSinceLastAd = 0;
+            }
         }
         else
         {

@@ -421,6 +421,7 @@ public class UpDownManager : MonoBehaviour
             saveGame();
         }
 
+        StopAllCoroutines();
         resetTable();
 
         bringOutBars();
@@ -438,6 +439,7 @@ public class UpDownManager : MonoBehaviour
 
         if (!doneTut_Quit)
         {
+            doneTut_Quit = true;
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool("doneTut_Quit", true);
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.Save();
         }
@@ -1228,6 +1230,7 @@ public class UpDownManager : MonoBehaviour
         // This is decided by matching the pile's object name, so renaming those hands changes the
         // behaviour.
         newCard.moveToUI(pile.name.Contains("booster") || pile.name.Contains("reinforcements") || pile.name.Contains("deal"));
+        newCard.dropShadowActive = enableDropShadow;
     }
 
     /// <summary>
@@ -1632,6 +1635,7 @@ public class UpDownManager : MonoBehaviour
                 if (numUndos * -1 > fewestUndos)
                 {
                     CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("bestUndos_" + saveCode, numUndos * -1);
+                    fewestUndos = numUndos * -1;
                     gameCompleteText.addText("<#ffe800>New Fewest Undos!\t" + numUndos + "</color>", false, shareUndo);
                 }
                 else
@@ -1967,7 +1971,7 @@ public class UpDownManager : MonoBehaviour
         NoodleBackHandler.instance.backEnabled = true;
         gettingHints = false;
 
-        if (cleanup && hintCardIndex > 0 && hintCardIndex < allCards.Count)
+        if (cleanup && hintCardIndex >= 0 && hintCardIndex < allCards.Count)
         {
             allCards[hintCardIndex].cancelSampleMove();
         }

@@ -239,6 +239,11 @@ public class JobTests
         Assert.Equal(52, save[0].Split(',').Length);
         Assert.Equal(5, save[1].Split(',').Length);
         Assert.Equal("1", save[3]);
+        G.Play(host, "3");
+        G.Quit(host);
+        host.Do("wait 8");
+        Assert.Contains("on screen: main menu", host.Show());
+        Assert.Empty(host.scene.game.allCards);
     }
 
     [Fact]

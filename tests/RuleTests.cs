@@ -261,6 +261,10 @@ public class RuleTests
         Assert.Contains(", ad", host.Show());
         host.Do("wait 4");
         Assert.DoesNotContain(", ad", host.Show());
+        RemoteSettings.values["minLevels"] = 1;
+        G.Win(host, "4", "SHCD");
+        host.Do("click quit");
+        Assert.DoesNotContain(", ad", host.Show());
     }
 
     [Fact]
