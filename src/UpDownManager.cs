@@ -430,9 +430,9 @@ public class UpDownManager : MonoBehaviour
         {
             foundation.hideBase(0);
         }
-        foreach (HandManager tableauCard in tableau)
+        foreach (HandManager tableauPile in tableau)
         {
-            tableauCard.hideBase(0);
+            tableauPile.hideBase(0);
         }
 
         mainMenu.showMenu(delay);
@@ -1455,16 +1455,16 @@ public class UpDownManager : MonoBehaviour
             creationString += " Ex Single Suit";
         }
 
-        int numOfMoves = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("bestUndos_" + saveCode, -99999999);
+        int numOfUndos = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("bestUndos_" + saveCode, -99999999);
 
-        if (numOfMoves < 0)
+        if (numOfUndos < 0)
         {
-            numOfMoves *= -1;
-            creationString = creationString + " only using " + numOfMoves + " undos!";
+            numOfUndos *= -1;
+            creationString = creationString + " only using " + numOfUndos + " undos!";
         }
         else
         {
-            creationString = creationString + " without undos " + numOfMoves + " times!";
+            creationString = creationString + " without undos " + numOfUndos + " times!";
         }
 
         screenshots.takeScreenshot(creationString);
@@ -1831,17 +1831,17 @@ public class UpDownManager : MonoBehaviour
         }
         for (int i = 0; i < (nFoundations) * 13; i++)
         {
-            int re = UnityEngine.Random.Range(0, nFoundations);
-            while (foundations[re].cards.Count == 0)
+            int randomFoundation = UnityEngine.Random.Range(0, nFoundations);
+            while (foundations[randomFoundation].cards.Count == 0)
             {
-                re = UnityEngine.Random.Range(0, nFoundations);
+                randomFoundation = UnityEngine.Random.Range(0, nFoundations);
             }
 
             // The draw order counts down from 52, so later cards draw beneath earlier ones. In
             // five-set games it goes down to -12.
-            foundations[re].cards[foundations[re].cards.Count - 1].orderInHand = 52 - index;
-            foundations[re].cards[foundations[re].cards.Count - 1].updateArtLayers(1000);
-            foundations[re].cards[foundations[re].cards.Count - 1].doGameCompleteAnimation(1.5f + delay * index);
+            foundations[randomFoundation].cards[foundations[randomFoundation].cards.Count - 1].orderInHand = 52 - index;
+            foundations[randomFoundation].cards[foundations[randomFoundation].cards.Count - 1].updateArtLayers(1000);
+            foundations[randomFoundation].cards[foundations[randomFoundation].cards.Count - 1].doGameCompleteAnimation(1.5f + delay * index);
             index++;
         }
     }
@@ -2187,19 +2187,19 @@ public class UpDownManager : MonoBehaviour
                     // Example: a 7♠ tapped in column 1 onto an 8♠ in column 3 scores 1 + 1 + 2 = 4
                     // at distance 2. An 8♥ in column 2 scores 3 at distance 1, and wins because it
                     // is closer.
-                    int cColumn = Mathf.Abs(i - sourceColumn);
-                    if (cColumn < closestColumn && moveType != 1)
+                    int columnDistance = Mathf.Abs(i - sourceColumn);
+                    if (columnDistance < closestColumn && moveType != 1)
                     {
-                        closestColumn = cColumn;
+                        closestColumn = columnDistance;
                         bestMoveType = moveType;
                         bestPile = tableau[i];
                         lastTableauMovedTo = i;
                     }
-                    else if (cColumn == closestColumn)
+                    else if (columnDistance == closestColumn)
                     {
                         if (moveType > bestMoveType)
                         {
-                            closestColumn = cColumn;
+                            closestColumn = columnDistance;
                             bestMoveType = moveType;
                             bestPile = tableau[i];
                             lastTableauMovedTo = i;
@@ -2209,7 +2209,7 @@ public class UpDownManager : MonoBehaviour
                     {
                         if (bestMoveType == 0)
                         {
-                            closestColumn = cColumn;
+                            closestColumn = columnDistance;
                             bestMoveType = moveType;
                             bestPile = tableau[i];
                             lastTableauMovedTo = i;
@@ -2254,19 +2254,19 @@ public class UpDownManager : MonoBehaviour
                         }
                     }
 
-                    int cColumn = Mathf.Abs(i - sourceColumn);
-                    if (cColumn < closestColumn && moveType != 1)
+                    int columnDistance = Mathf.Abs(i - sourceColumn);
+                    if (columnDistance < closestColumn && moveType != 1)
                     {
-                        closestColumn = cColumn;
+                        closestColumn = columnDistance;
                         bestMoveType = moveType;
                         bestPile = tableau[i];
                         lastTableauMovedTo = i;
                     }
-                    else if (cColumn == closestColumn)
+                    else if (columnDistance == closestColumn)
                     {
                         if (moveType > bestMoveType)
                         {
-                            closestColumn = cColumn;
+                            closestColumn = columnDistance;
                             bestMoveType = moveType;
                             bestPile = tableau[i];
                             lastTableauMovedTo = i;
@@ -2276,7 +2276,7 @@ public class UpDownManager : MonoBehaviour
                     {
                         if (bestMoveType == 0)
                         {
-                            closestColumn = cColumn;
+                            closestColumn = columnDistance;
                             bestMoveType = moveType;
                             bestPile = tableau[i];
                             lastTableauMovedTo = i;
@@ -2586,9 +2586,9 @@ public class UpDownManager : MonoBehaviour
             }
         }
 
-        foreach (HandManager boo in boosters)
+        foreach (HandManager booster in boosters)
         {
-            foreach (CardInfo card in boo.cards)
+            foreach (CardInfo card in booster.cards)
             {
                 mainSave += getCardSaveString(card);
                 mainSave += ",";
@@ -2597,20 +2597,20 @@ public class UpDownManager : MonoBehaviour
 
         // The reinforcement loop leaves out the trailing comma after its last card, but every
         // earlier pile ends with one. The loader skips the empty entry this can leave behind.
-        int iii = 0;
+        int index = 0;
         foreach (CardInfo card in reinforcements.cards)
         {
             mainSave += getCardSaveString(card);
-            if (iii != reinforcements.cards.Count - 1)
+            if (index != reinforcements.cards.Count - 1)
             {
                 mainSave += ",";
             }
-            iii++;
+            index++;
         }
 
         mainSave += "|";
 
-        iii = 0;
+        index = 0;
 
         foreach (Undo u in undoHistory)
         {
@@ -2643,11 +2643,11 @@ public class UpDownManager : MonoBehaviour
                 }
             }
             
-            if (iii != undoHistory.Count -1)
+            if (index != undoHistory.Count -1)
             {
                 mainSave += ",";
             }
-            iii++;
+            index++;
         }
 
         mainSave += "|";
