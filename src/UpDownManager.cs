@@ -980,7 +980,7 @@ public class UpDownManager : MonoBehaviour
         reinforcements.gameObject.name = "reinforcements";
         reinforcements.hideBase(0);
         reinforcements.maxCards = 100;
-        reinforcements.GetComponent<HandManager>().gameManager = this;
+        reinforcements.gameManager = this;
         allHands.Add(reinforcements);
 
         dealPile = ObjectPoolExtensions.Spawn(handPrefab, this.transform, new Vector3(2 * pileSpacing + 0.04f, dealpileVertPos + iPhoneXAdjust.dealPileSpacing, 0));
@@ -989,7 +989,7 @@ public class UpDownManager : MonoBehaviour
         dealPile.gameObject.name = "deal pile";
         dealPile.maxCards = 100;
         dealPile.hideBase(0);
-        dealPile.GetComponent<HandManager>().gameManager = this;
+        dealPile.gameManager = this;
         allHands.Add(dealPile);
     }
 
@@ -1143,7 +1143,7 @@ public class UpDownManager : MonoBehaviour
             {
                 // Each card's delay is accumulated in dealDelayInternal so the coroutines play out
                 // one after another even though they all start in this frame.
-                StartCoroutine(dealCardToPile(dealDelayInternal, tableau[column], (nSetsInDeck != 5 && round == 4) || (nSetsInDeck == 5 && round == 4 && column > 2) ? true : false));
+                StartCoroutine(dealCardToPile(dealDelayInternal, tableau[column], (nSetsInDeck != 5 && round == 4) || (nSetsInDeck == 5 && round == 4 && column > 2)));
                 dealDelayInternal += dealDelayTime;
                 if (nSetsInDeck == 5 &&
                     column < 3 &&
@@ -2303,7 +2303,6 @@ public class UpDownManager : MonoBehaviour
 
         float shortestBottomDist = 9999999f;
         HandManager bestBottomPile = null;
-        int sourceColumn = 0;
 
         for (int i = 0; i < tableau.Count; i++)
         {
@@ -2329,7 +2328,6 @@ public class UpDownManager : MonoBehaviour
             {
                 shortestBottomDist = dist;
                 bestBottomPile = tableau[i];
-                sourceColumn = i;
             }
         }
 
@@ -2751,7 +2749,7 @@ public class UpDownManager : MonoBehaviour
                 newCardValues.value = Convert.ToInt32(cardInfo[2]);
                 // The saved cardID is passed through so the undo entries that follow can find
                 // their card by ID.
-                dealNewCardToPile(newCardValues, allHands[Convert.ToInt32(cardInfo[5])], cardInfo[3] == "1" ? true : false, cardInfo[4] == "1" ? true : false, Convert.ToInt32(cardInfo[0]));
+                dealNewCardToPile(newCardValues, allHands[Convert.ToInt32(cardInfo[5])], cardInfo[3] == "1", cardInfo[4] == "1", Convert.ToInt32(cardInfo[0]));
             }
         }
 
@@ -2775,8 +2773,8 @@ public class UpDownManager : MonoBehaviour
                     }
                 }
                 undo.fromPile = allHands[Convert.ToInt32(undoInfo[1])];
-                undo.cardWasFacedown = undoInfo[2] == "1" ? true : false;
-                undo.revealedCard = undoInfo[3] == "1" ? true : false;
+                undo.cardWasFacedown = undoInfo[2] == "1";
+                undo.revealedCard = undoInfo[3] == "1";
                 undo.toPile = allHands[Convert.ToInt32(undoInfo[4])];
 
                 undoHistory.Add(undo);
