@@ -5,7 +5,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on, on exact tables.
+// The rules that play rests on, on exact tables.
 public class RuleTests
 {
     [Fact]

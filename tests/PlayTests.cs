@@ -7,11 +7,11 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test for each job of JOBS.md, through the game as the example joins it.
-public class JobTests
+// One test for each thing the game lets a player do, through the game as the example joins it.
+public class PlayTests
 {
     [Fact]
-    public void Job01_LaunchOpensTutorialThenMainMenu()
+    public void LaunchOpensTutorialThenMainMenu()
     {
         string path = G.NewPath();
         Host host = new Host(path);
@@ -28,7 +28,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_NewGameInEachMode()
+    public void NewGameInEachMode()
     {
         Host host = G.Menu();
         G.Buy(host);
@@ -47,7 +47,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_PremiumPlaysAreSpentAndRunOut()
+    public void PremiumPlaysAreSpentAndRunOut()
     {
         Host host = G.Menu(() => ObscuredPrefs.SetInt("fiveSuitCoins", 3));
         G.Play(host, "5");
@@ -68,7 +68,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_TapToFoundationOrColumnAndTapReinforcements()
+    public void TapToFoundationOrColumnAndTapReinforcements()
     {
         Host host = G.Start("4", "f1: AS", "t1: #9D 2S", "t2: 6H", "t3: 5C", "t4: 8D", "t5: QC", "r: #KS #QS #JS #10S #9S");
         host.Do("tap t1");
@@ -90,7 +90,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_DragRunAndTheTwentyCardCap()
+    public void DragRunAndTheTwentyCardCap()
     {
         Host host = G.Start("4", "t1: #9S 7H 6H 5H", "t2: 8C", "t3: 4D 3S", "t4: 5S", "t5: " + G.Run(13, 1, 'S') + " " + G.Run(2, 7, 'D'));
         host.Do("drag t1 2 t2");
@@ -109,7 +109,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_UndoOnePerTenthOfASecondTurnsRevealedCardBack()
+    public void UndoOnePerTenthOfASecondTurnsRevealedCardBack()
     {
         Host host = G.Start("4", "t1: #9S 5H", "t2: 6C", "t3: 4D", "t4: KC", "t5: KD");
         host.Do("tap t1");
@@ -130,7 +130,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job07_HintsOneAfterAnotherThenPulseThenEnd()
+    public void HintsOneAfterAnotherThenPulseThenEnd()
     {
         Host host = G.Start("4", "f1: AS", "t1: 2S", "t2: 3H", "t3: 9C", "t4: QD", "t5: QC", "r: #2D #3D #4D #5D #6D");
         host.Do("click hint");
@@ -155,7 +155,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_ClockModes()
+    public void ClockModes()
     {
         string[] expected = { "clock: 1 move\n", @"clock: 01:0\d \| 1 move", @"clock: \d{1,2}:\d\d \S+ \| 1 move" };
         for (int mode = 0; mode < 3; mode++)
@@ -173,7 +173,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job09_PauseMenuResumeAndBackKey()
+    public void PauseMenuResumeAndBackKey()
     {
         Host host = G.Menu();
         host.Do("pause");
@@ -200,7 +200,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_RestartSameDealOrNewDeal()
+    public void RestartSameDealOrNewDeal()
     {
         Host host = G.Menu();
         G.Play(host, "1");
@@ -225,7 +225,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_QuitToMainMenuSaves()
+    public void QuitToMainMenuSaves()
     {
         Host host = G.Menu();
         G.Play(host, "2");
@@ -247,7 +247,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_GameLeftByPauseComesBackAfterRestart()
+    public void GameLeftByPauseComesBackAfterRestart()
     {
         Host host = G.Menu();
         G.Play(host, "3");
@@ -265,7 +265,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_WinShowsResultsStoresRecordsAndAsksReviewOnSecondWin()
+    public void WinShowsResultsStoresRecordsAndAsksReviewOnSecondWin()
     {
         Host host = G.Menu(() => ObscuredPrefs.SetInt("totalPlays_4", 2));
         G.Win(host, "4", "SHCD");
@@ -292,7 +292,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_ShareRecordsWithCaptions()
+    public void ShareRecordsWithCaptions()
     {
         Host host = G.Menu(() => ObscuredPrefs.SetInt("totalPlays_2", 1));
         G.Win(host, "2", "SHSH");
@@ -308,7 +308,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job15_TableWinAchievement()
+    public void TableWinAchievement()
     {
         Host host = G.Start("4", "t1: " + G.Run(13, 2, 'S'), "t2: " + G.Run(13, 1, 'H'), "t3: " + G.Run(13, 1, 'C'), "t4: " + G.Run(13, 1, 'D'), "t5: AS");
         Assert.False(ObscuredPrefs.GetBool("achievement_4S_Table"));
@@ -318,7 +318,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_TutorialsInPlay()
+    public void TutorialsInPlay()
     {
         Host host = G.Menu(() =>
         {
@@ -347,7 +347,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_VideoBetweenGamesTestSuiteAndPurchase()
+    public void VideoBetweenGamesTestSuiteAndPurchase()
     {
         Host host = G.Menu();
         RemoteSettings.values["minLevels"] = 0;
@@ -382,7 +382,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job18_FullRewardsCardGivesPremiumPlays()
+    public void FullRewardsCardGivesPremiumPlays()
     {
         Host host = G.Menu(() => ObscuredPrefs.SetInt("rewardStamps", 4));
         RemoteSettings.values["minLevels"] = 0;
@@ -398,7 +398,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job19_SoundSliderMutesAtZeroElseRemaps()
+    public void SoundSliderMutesAtZeroElseRemaps()
     {
         Host host = G.Menu();
         string[] slider = { "0.5", "0.01", "1", "0" };
@@ -411,7 +411,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job20_BackgroundTilesWrapsAndKeepsDayAndNight()
+    public void BackgroundTilesWrapsAndKeepsDayAndNight()
     {
         Host host = G.Menu(() => ObscuredPrefs.SetInt("bgPattern", 9));
         Func<string> background = () => host.Show().Split('\n').Single(l => l.StartsWith("background: "));
@@ -432,7 +432,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job21_UpdateNotesOncePerVersion()
+    public void UpdateNotesOncePerVersion()
     {
         string path = G.NewPath();
         Host host = new Host(path);
